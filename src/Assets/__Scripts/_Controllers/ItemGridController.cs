@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ItemGridController : MonoBehaviour
+{
+    public string id;
+    public void Init(Vector3 scl, Vector3 eulers)
+    {
+        transform.localScale = scl;
+        transform.rotation = Quaternion.Euler(eulers);
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+[System.Serializable]
+public class LevelData
+{
+    public string levelName;
+    public List<string> listIdObjectTarget = new List<string>();
+    public List<ObjectData> objects = new List<ObjectData>();
+}
+
+[System.Serializable]
+public class ObjectData
+{
+    public string name;
+    public List<PostionObject> posObject = new List<PostionObject>();
+}
+
+[System.Serializable]
+public class PostionObject
+{
+    public Vector3 position;
+    public Vector3 scale;
+    public Vector3 rotation;
+    public int exp;
+}
