@@ -48,6 +48,7 @@ public class HoleController : MonoBehaviour
     {
         floatingJoystick = FindFirstObjectByType<FloatingJoystick>();
         rgHole = GetComponent<Rigidbody>();
+        m_speed = Singleton<GameData>.Instance.cSVHoleDatas[m_currentSize].Speed;
         var skinId = Array.FindIndex(Singleton<GameData>.Instance.cSVSkinHoles, x => x.ID == DataSaveManager.playerSaveData.idChosen_skinhole);
         var skin = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[skinId].URL_Prefab), transform).gameObject;
         skin.transform.SetParent(TF_Skin);

@@ -652,7 +652,7 @@ public class HoleControllerOn : NetworkBehaviour
     private void OnCollisionEnter(Collision collision)
     {
 
-        if (collision.transform.GetComponent<HoleController>())
+        if (collision.transform.GetComponent<HoleControllerOn>())
         {
             Debug.LogError("Collising Hole");
             isCollisingWithHole = true;
@@ -662,7 +662,7 @@ public class HoleControllerOn : NetworkBehaviour
 
     private void OnCollisionExit(Collision collision)
     {
-        if (collision.transform.GetComponent<HoleController>())
+        if (collision.transform.GetComponent<HoleControllerOn>())
         {
             isCollisingWithHole = false;
         }

@@ -1,0 +1,4 @@
+public class MainCanvas : Singleton<MainCanvas>
+{
+    public PopupGameplay popupGameplay;
+}
