@@ -77,3 +77,63 @@ position = hole.transform.position;
 Scenes.Run(1);
 Console.WriteLine($"6. round end: playing {game.isPlaying}, VFX_EndGame playing {Scenes.Get<ParticleSystem>(hole, "VFX_EndGame").isPlaying}, hole moved after {Vector3.Distance(position, hole.transform.position):F2}");
 
+// The online match: the host, its clients and each job's step, then what it did.
+Console.WriteLine("== Online match ==");
+var net = Scenes.Online();
+var ui = UnityEngine.Object.FindFirstObjectByType<UIRender>();
+popup = MainCanvas.Instance.popupGameplay;
+game = GameController.Instance;
+string Score() => $"{Scenes.Get<TMPro.TextMeshProUGUI>(ui, "txtYourScore").text} - {Scenes.Get<TMPro.TextMeshProUGUI>(ui, "txtEnemyScore").text}";
+net.StartHost();
+var firstItems = net.items.ToArray();
+var client = net.ConnectClient();
+var third = net.ConnectClient();
+Console.WriteLine($"1. admission: items spawned at the posList points {string.Join(" ", firstItems.Select(item => item.transform.position))}; "
+    + $"third player refused, has a player {third.identity != null}; players {net.numPlayers}");
+Scenes.Run(0.1f);
+var players = UnityEngine.Object.FindObjectsByType<HoleControllerOn>(FindObjectsSortMode.None);
+var local = players.Single(player => player.isLocalPlayer);
+var remote = players.Single(player => !player.isLocalPlayer);
+Console.WriteLine($"2. player start: exp {local.m_currentExp} and {remote.m_currentExp}; camera follows the local player {CameraController.Instance.GetVirtualCam().Follow == local.transform}; UI {Score()}");
+local.CmdClaimExp(local.netIdentity, 10, local.m_scale);
+local.CmdClaimExp();
+Scenes.Run(0.5f);
+var txtExp = ObjectPoolingManager.Instance.listPooling[0].pool.Last(obj => obj.activeSelf);
+Console.WriteLine($"3. scoring: exp {local.m_currentExp}, score {local.m_yourScore}, the other's enemy score {remote.m_enemyScore}, UI {Score()}, "
+    + $"TxtExp \"{Scenes.Get<TMPro.TextMeshPro>(txtExp.GetComponent<TxtBonusExp>(), "txtExp").text}\" at {txtExp.transform.position}");
+local.CmdClaimExp(local.netIdentity, 25, local.m_scale);
+local.CmdClaimExp();
+Scenes.Run(1);
+Console.WriteLine($"4. size up at 30 exp: exp {local.m_currentExp} kept, {Scenes.Get<TMPro.TextMeshPro>(local, "txtSize").text}, scale {local.transform.localScale.x}, "
+    + $"speed {Scenes.Get<float>(local, "m_speed")}, slider max {Scenes.Get<Slider>(local, "sliderLevel").maxValue}, camera {CameraController.Instance.GetVirtualCam().m_Lens.OrthographicSize}");
+remote.CmdClaimExp(remote.netIdentity, 10, remote.m_scale);
+Console.WriteLine($"   the other scores 10: UI {Score()}");
+Scenes.joystick.Direction = new Vector2(0, 1);
+Scenes.Run(1);
+Scenes.joystick.Direction = new Vector2(0, 0);
+Console.WriteLine($"5. movement: the local player at {local.transform.position}, skin faces {Scenes.Get<Transform>(local, "TF_Skin").rotation * Vector3.forward}; the other stays at {remote.transform.position}");
+
+local.Booster_UpSize();
+local.Booster_Magnet();
+local.Booster_Freeze();
+local.Booster_Indicator();
+local.Flash();
+local.StunByBomb();
+local.AddTime();
+Engine.Send(local.gameObject, "OnCollisionEnter", new Collision { transform = remote.transform });
+Scenes.Run(2);
+Console.WriteLine($"7. boosters on: scale {local.transform.localScale.x}, bars [{Bars()}], counting time {game.isCountingTime}, speed {Scenes.Get<float>(local, "m_speed")}, "
+    + $"stunned {Scenes.Get<bool>(local, "isStun")}, VFX_AddTime playing {Scenes.Get<ParticleSystem>(local, "VFX_AddTime").isPlaying}, touching {local.isCollisingWithHole}");
+local.ReturnTimeBooster(-15);
+Engine.Send(local.gameObject, "OnCollisionExit", new Collision { transform = remote.transform });
+Scenes.Run(5);
+local.EndGame();
+Console.WriteLine($"   15 s on: scale {local.transform.localScale.x}, bars [{Bars()}], counting time {game.isCountingTime}, stunned {Scenes.Get<bool>(local, "isStun")}, "
+    + $"touching {local.isCollisingWithHole}, VFX_EndGame playing {Scenes.Get<ParticleSystem>(local, "VFX_EndGame").isPlaying}");
+
+client.Disconnect();
+Console.WriteLine($"6. leaving: the other player left: its object destroyed {!remote.gameObject}, UI {Score()}");
+Mirror.NetworkServer.localConnection.Disconnect();
+Console.WriteLine($"   the local client disconnected: UI {Score()}; players {net.numPlayers}");
+net.ConnectClient();
+Console.WriteLine($"   a first player joins again: old items destroyed {firstItems.All(item => !item)}, fresh items {net.items.Count(item => item)}");

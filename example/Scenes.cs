@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Mirror;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -87,4 +88,26 @@ public static class Scenes
         item.ClaimAndDestroy();
     }
 
+    public static CustomNetworkMn Online()
+    {
+        Common();
+        Add<UIRender>("UIRender");
+        var player = new GameObject("Player", true);
+        player.AddComponent<NetworkIdentity>();
+        player.AddComponent<Rigidbody>();
+        player.AddComponent<HoleControllerOn>().m_scale = GameData.Instance.cSVHoleDatas[0].Scale;
+        Set(player.GetComponent<HoleControllerOn>(), "layerItem", (LayerMask)(1 << ItemLayer));
+        var item = new GameObject("Item", true) { layer = ItemLayer };
+        item.AddComponent<ItemController>();
+        item.AddComponent<NetworkIdentity>();
+        var manager = Add<CustomNetworkMn>("NetworkManager");
+        manager.playerPrefab = player;
+        manager.itemPrefab = item;
+        for (var i = 0; i < 3; i++)
+        {
+            manager.posList.Add(new GameObject("Pos" + i).transform);
+            manager.posList[i].position = new Vector3(5 * i - 5, 0, 8);
+        }
+        return manager;
+    }
 }
