@@ -100,6 +100,8 @@ public static class Scenes
         var item = new GameObject("Item", true) { layer = ItemLayer };
         item.AddComponent<ItemController>();
         item.AddComponent<NetworkIdentity>();
+        item.AddComponent<Collider>();
+        item.AddComponent<Rigidbody>();
         var manager = Add<CustomNetworkMn>("NetworkManager");
         manager.playerPrefab = player;
         manager.itemPrefab = item;

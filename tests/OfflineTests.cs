@@ -54,6 +54,11 @@ public class OfflineTests : SceneTest
         Assert.Equal("Size 1", Scenes.Get<TextMeshPro>(hole, "txtSize").text);
         Assert.Equal((0, 30, 1.5f, 0.05f), (hole.m_currentExp, game.currentScore, hole.transform.localScale.x, Scenes.Get<float>(hole, "m_speed")));
         Assert.Equal((15f, 60f), (CameraController.Instance.GetVirtualCam().m_Lens.OrthographicSize, Scenes.Get<Slider>(hole, "sliderLevel").maxValue));
+
+        Scenes.Set(hole, "m_currentSize", 4);
+        hole.m_currentExp = 320;
+        Scenes.Eat(Scenes.items[0]);
+        Assert.Equal((4, 330), (Scenes.Get<int>(hole, "m_currentSize"), hole.m_currentExp));
     }
 
     [Fact]
@@ -110,6 +115,7 @@ public class OfflineTests : SceneTest
         Assert.Equal(0.075f, Scenes.Get<float>(hole, "m_speed"), 4);
         Assert.Equal(1f, pulled.transform.position.x, 1);
         Assert.Equal(1.5f, noRigidbody.transform.position.z);
+        Assert.Equal(10f, Scenes.items[2].transform.position.z);
 
         hole.ReturnTimeBooster(-15);
         Scenes.Set(hole, "dateTimeStart_Flash", DateTime.Now.AddSeconds(-15));

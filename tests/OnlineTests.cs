@@ -64,6 +64,8 @@ public class OnlineTests : SceneTest
 
         remote.CmdClaimExp(remote.netIdentity, 5, remote.m_scale);
         Assert.Equal("10 - 5", Score());
+        remote.CmdClaimExp(local.netIdentity, 5, remote.m_scale);
+        Assert.Equal((10, 10), (local.m_currentExp, remote.m_currentExp));
     }
 
     [Fact]
@@ -76,6 +78,12 @@ public class OnlineTests : SceneTest
         Assert.Equal("Size 1", Scenes.Get<TextMeshPro>(local, "txtSize").text);
         Assert.Equal((5, 1.5f, 0.05f, 60f), (local.m_currentExp, local.transform.localScale.x, Scenes.Get<float>(local, "m_speed"), Scenes.Get<Slider>(local, "sliderLevel").maxValue));
         Assert.Equal(15f, CameraController.Instance.GetVirtualCam().m_Lens.OrthographicSize);
+
+        local.CmdUpSize(NetworkServer.localConnection);
+        Scenes.Set(remote, "m_currentSize", 4);
+        remote.m_currentExp = 320;
+        remote.CmdUpSize(client);
+        Assert.Equal((1, 4), (Scenes.Get<int>(local, "m_currentSize"), Scenes.Get<int>(remote, "m_currentSize")));
     }
 
     [Fact]
@@ -123,6 +131,7 @@ public class OnlineTests : SceneTest
         Assert.False(GameController.Instance.isCountingTime);
         Assert.Equal(0.075f, Scenes.Get<float>(local, "m_speed"), 4);
         Assert.True(Scenes.Get<bool>(local, "isStun") && local.isCollisingWithHole);
+        Assert.Equal(8f, net.items[1].transform.position.z);
         Assert.True(Scenes.Get<ParticleSystem>(local, "VFX_AddTime").isPlaying && Scenes.Get<ParticleSystem>(local, "VFX_EndGame").isPlaying);
 
         local.ReturnTimeBooster(-15);

@@ -50,18 +50,12 @@ namespace UnityEngine
         public Transform transform;
     }
 
-    public struct RaycastHit
-    {
-        public Transform transform;
-    }
-
     public static class Physics
     {
-        // The active colliders on the mask's layers whose position lies within the radius of the origin.
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask) =>
+        // The active colliders on the mask's layers whose position lies within the radius of the position.
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
             Object.FindObjectsByType<Collider>(FindObjectsSortMode.None)
-                .Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0 && Vector3.Distance(c.transform.position, origin) <= radius)
-                .Select(c => new RaycastHit { transform = c.transform }).ToArray();
+                .Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0 && Vector3.Distance(c.transform.position, position) <= radius).ToArray();
     }
 
     public class ParticleSystem : Component

@@ -95,7 +95,7 @@ public class HoleController : MonoBehaviour
     {
         tweenSlider.Kill();
         tweenSlider = sliderLevel.DOValue(m_currentExp, 0.3f);
-        if (m_currentExp >= Singleton<GameData>.Instance.cSVHoleDatas[m_currentSize].ExpToUpSize)
+        if (m_currentExp >= Singleton<GameData>.Instance.cSVHoleDatas[m_currentSize].ExpToUpSize && m_currentSize + 1 < Singleton<GameData>.Instance.cSVHoleDatas.Length)
         {
             UpSize();
         }
@@ -153,7 +153,7 @@ public class HoleController : MonoBehaviour
             if (TimeUntilReset(dateTimeStart_Magnet, 8f) > TimeSpan.Zero)
             {
                 Singleton<MainCanvas>.Instance.popupGameplay.UpdateSlider(2, TimeUntilReset(dateTimeStart_Magnet, 8f));
-                RaycastHit[] nearbyItems = Physics.SphereCastAll(transform.position, radius, Vector3.forward, Mathf.Infinity, layerItem);
+                Collider[] nearbyItems = Physics.OverlapSphere(transform.position, radius, layerItem);
 
                 foreach (var hit in nearbyItems)
                 {

@@ -93,7 +93,10 @@ public class HoleControllerOn : NetworkBehaviour
 
         NetworkClient.OnDisconnectedEvent += DisConnect;
 
-        CmdClaimExp(connectionToClient.identity, 0, m_scale);
+        if (isLocalPlayer)
+        {
+            CmdClaimExp(netIdentity, 0, m_scale);
+        }
     }
 
     private void DisConnect()
@@ -217,9 +220,9 @@ public class HoleControllerOn : NetworkBehaviour
                 MainCanvas.Instance.popupGameplay.UpdateSlider(2, TimeUntilReset(dateTimeStart_Magnet, 8f));
 
                 
-                RaycastHit[] items = Physics.SphereCastAll(transform.position, pullRadius, Vector3.forward, Mathf.Infinity, layerItem);
+                Collider[] items = Physics.OverlapSphere(transform.position, pullRadius, layerItem);
 
-                foreach (RaycastHit hit in items)
+                foreach (Collider hit in items)
                 {
                     Transform item = hit.transform;
                     var pulledObject = item.GetComponent<Rigidbody>();
@@ -441,7 +444,10 @@ public class HoleControllerOn : NetworkBehaviour
     [Command]
     public void CmdUpSize(NetworkConnectionToClient conn)
     {
-
+        if (m_currentExp < GameData.Instance.cSVHoleDatas[m_currentSize].ExpToUpSize || m_currentSize + 1 >= GameData.Instance.cSVHoleDatas.Length)
+        {
+            return;
+        }
 
         m_currentExp -= GameData.Instance.cSVHoleDatas[m_currentSize].ExpToUpSize;
         m_currentSize += 1;
@@ -475,6 +481,7 @@ public class HoleControllerOn : NetworkBehaviour
         VFX_LevelUp.Clear();
         VFX_LevelUp.Play();
         sliderLevel.maxValue = GameData.Instance.cSVHoleDatas[newSize].ExpToUpSize;
+        m_speed = GameData.Instance.cSVHoleDatas[newSize].Speed;
 
         if (tweenSlider != null)
         {
@@ -504,7 +511,7 @@ public class HoleControllerOn : NetworkBehaviour
     {
 
 
-        HoleControllerOn targetPlayer = playerIdentity.GetComponent<HoleControllerOn>();
+        HoleControllerOn targetPlayer = netIdentity.GetComponent<HoleControllerOn>();
 
         targetPlayer.m_currentExp += expBonus;
 
@@ -536,7 +543,7 @@ public class HoleControllerOn : NetworkBehaviour
 
 
         RpcUpdateScoreUI(m_yourScore, m_enemyScore);
-        RpcSpawnTextExp(playerIdentity, expBonus, scale);
+        RpcSpawnTextExp(netIdentity, expBonus, scale);
         RpcUpdateUI(m_currentSize, m_currentExp, GameData.Instance.cSVHoleDatas[m_currentSize].ExpToUpSize);
 
 
