@@ -49,8 +49,8 @@ public class HoleController : MonoBehaviour
         floatingJoystick = FindFirstObjectByType<FloatingJoystick>();
         rgHole = GetComponent<Rigidbody>();
         m_speed = Singleton<GameData>.Instance.cSVHoleDatas[m_currentSize].Speed;
-        var skinId = Array.FindIndex(Singleton<GameData>.Instance.cSVSkinHoles, x => x.ID == DataSaveManager.playerSaveData.idChosen_skinhole);
-        var skin = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[skinId].URL_Prefab), transform).gameObject;
+        var skinIndex = Array.FindIndex(Singleton<GameData>.Instance.cSVSkinHoles, x => x.ID == DataSaveManager.playerSaveData.idChosen_skinhole);
+        var skin = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[skinIndex].URL_Prefab), transform).gameObject;
         skin.transform.SetParent(TF_Skin);
         skin.transform.localPosition = Vector3.zero;
         skin.transform.localScale = Vector3.one;
@@ -247,8 +247,8 @@ public class HoleController : MonoBehaviour
     private TimeSpan TimeUntilReset(DateTime dateTimeStart, float time)
     {
         var timeNow = DateTime.Now;
-        var timeNextDailyReset = dateTimeStart.AddSeconds(time);
-        return timeNextDailyReset - timeNow;
+        var timeReset = dateTimeStart.AddSeconds(time);
+        return timeReset - timeNow;
     }
     public void Booster_UpSize()
     {
