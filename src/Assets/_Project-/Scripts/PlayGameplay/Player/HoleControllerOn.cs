@@ -644,9 +644,9 @@ public class HoleControllerOn : NetworkBehaviour
     }
 
     [TargetRpc]
-    void TargetUpdateExp(int expBonus)
+    void TargetUpdateExp(int newExp)
     {
-        m_currentExp = expBonus;
+        m_currentExp = newExp;
     }
 
     [TargetRpc]
