@@ -50,7 +50,7 @@ public class HoleController : MonoBehaviour
         rgHole = GetComponent<Rigidbody>();
         m_speed = Singleton<GameData>.Instance.cSVHoleDatas[m_currentSize].Speed;
         var skinIndex = Array.FindIndex(Singleton<GameData>.Instance.cSVSkinHoles, x => x.ID == DataSaveManager.playerSaveData.idChosen_skinhole);
-        var skin = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[skinIndex].URL_Prefab), transform).gameObject;
+        var skin = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[skinIndex].URL_Prefab), transform);
         skin.transform.SetParent(TF_Skin);
         skin.transform.localPosition = Vector3.zero;
         skin.transform.localScale = Vector3.one;
